@@ -107,16 +107,16 @@ internal static class TimedLightConfig
 
     /// <summary>
     /// With the default schedule, where off (≈ 0.229) is below on (≈ 0.708), the second test
-    /// applies: 0.5 lies between them and gives false, while 0.9 or 0.1 gives true. When off is
-    /// above on, the result is true only below the off fraction and either above the on fraction or
-    /// under 1/24.
+    /// applies: 0.5 lies between them and gives true, while 0.9 or 0.1 gives false. When off is
+    /// above on, the window runs across midnight: the result is true from the off fraction on, and
+    /// from 1/24 up to the on fraction.
     /// </summary>
     internal static bool IsTimerOffWindow(float dayFraction)
     {
         if (TimerOffFraction > TimerOnFraction)
-            return !((dayFraction <= TimerOnFraction && dayFraction >= 1f / 24f) ||
-                     dayFraction >= TimerOffFraction);
+            return (dayFraction <= TimerOnFraction && dayFraction >= 1f / 24f) ||
+                   dayFraction >= TimerOffFraction;
 
-        return !(dayFraction <= TimerOnFraction && dayFraction >= TimerOffFraction);
+        return dayFraction <= TimerOnFraction && dayFraction >= TimerOffFraction;
     }
 }
